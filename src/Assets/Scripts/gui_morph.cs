@@ -1,0 +1,96 @@
+using UnityEngine;
+using System.Collections;
+
+using UnityScript.Lang;
+
+using System;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class GUIMorph : GUIScrollWindow
+{
+	public string playing;
+
+	public UnityScript.Lang.Array names = new UnityScript.Lang.Array();
+	public bool expand = true;
+
+	public virtual void Start()
+	{
+		Create(0.0f, 32.0f, DB.width, DB.height - 32);
+		BottomIn(0.25f);
+		UnityScript.Lang.Array array = Resources.FindObjectsOfTypeAll(typeof(Morph));
+		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(array);
+		while (enumerator.MoveNext())
+		{
+			Morph morph = (Morph)RuntimeServices.Coerce(enumerator.Current, typeof(Morph));
+			if (!RuntimeServices.op_Member(morph.Name, names))
+			{
+				names.Add(morph.Name);
+				UnityRuntimeServices.Update(enumerator, morph);
+			}
+		}
+		names.Sort();
+	}
+
+	public virtual IEnumerator SetMorph(string name)
+	{
+		GameObject gameObject = GameObject.Find("Manami");
+		MorphManager mm = (MorphManager)gameObject.GetComponent(typeof(MorphManager));
+		if (!string.IsNullOrEmpty(playing))
+		{
+			yield return mm.StartCoroutine_Auto(mm.Stop(playing, string.Empty, 0.25f));
+		}
+		if (!string.IsNullOrEmpty(name))
+		{
+			yield return mm.StartCoroutine_Auto(mm.Play(name, string.Empty, 0.25f));
+		}
+		playing = name;
+	}
+
+	public override void Close()
+	{
+		StartCoroutine_Auto(SetMorph(null));
+		BottomOut(0.25f);
+		StartCoroutine_Auto(DestroyAfterSeconds(0.25f));
+	}
+
+	public virtual void OnGUI()
+	{
+		BeginGUI();
+		GUILayout.BeginHorizontal("box");
+		if (GUILayout.Button("返回"))
+		{
+			Close();
+		}
+		if (expand)
+		{
+			if (GUILayout.Button("收起"))
+			{
+				expand = false;
+			}
+			GUILayout.EndHorizontal();
+			scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(width), GUILayout.Height(height));
+			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(names);
+			while (enumerator.MoveNext())
+			{
+				string text = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
+				if (GUILayout.Button(text))
+				{
+					StartCoroutine_Auto(SetMorph(text));
+					UnityRuntimeServices.Update(enumerator, text);
+				}
+			}
+			GUILayout.EndScrollView();
+			scrollRect = GUILayoutUtility.GetLastRect();
+		}
+		else
+		{
+			if (GUILayout.Button("展开"))
+			{
+				expand = true;
+			}
+			GUILayout.EndHorizontal();
+		}
+		EndGUI();
+	}
+}
