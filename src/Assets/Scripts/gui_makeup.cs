@@ -29,7 +29,7 @@ public class GUIMakeup : GUIScrollWindow
 	public virtual void SetItems(UnityScript.Lang.Array items)
 	{
 		currentItems = items;
-		ae cameraControl = (ae)Camera.main.GetComponent(typeof(ae));
+		Game cameraControl = (Game)Camera.main.GetComponent(typeof(Game));
 		UnityScript.Lang.Array array = items;
 		if (RuntimeServices.EqualityOperator(array, DB.hairs))
 		{
@@ -157,7 +157,7 @@ public class GUIMakeup : GUIScrollWindow
 		base.Update();
 		if (!expand)
 		{
-			ae cameraControl = (ae)Camera.main.GetComponent(typeof(ae));
+			Game cameraControl = (Game)Camera.main.GetComponent(typeof(Game));
 			cameraControl.FreeCamera();
 		}
 	}
@@ -166,7 +166,7 @@ public class GUIMakeup : GUIScrollWindow
 	{
 		if (expand)
 		{
-			ae cameraControl = (ae)Camera.main.GetComponent(typeof(ae));
+			Game cameraControl = (Game)Camera.main.GetComponent(typeof(Game));
 			cameraControl.ResetCamera();
 			RightOut(0.25f);
 			StartCoroutine_Auto(DestroyAfterSeconds(0.25f));

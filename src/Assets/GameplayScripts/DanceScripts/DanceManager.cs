@@ -44,7 +44,7 @@ public class DanceManager : MonoBehaviour {
 	
 	public void FinishDance() {
 		GetComponent<Girl>().BeginIdle();
-		Camera.main.GetComponent<Effect>().ResetCamera();
+		Camera.main.GetComponent<Game>().ResetCamera();
 		Destroy(this);
 	}
 	
@@ -72,7 +72,7 @@ public class DanceManager : MonoBehaviour {
 	 
 	public void Update() {
 		AudioSource audio = Camera.main.GetComponent<AudioSource>();
-		Effect effect = Camera.main.GetComponent<Effect>();
+		Game effect = Camera.main.GetComponent<Game>();
 		Girl girl = GetComponent<Girl>();
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			if (!audio.isPlaying) {

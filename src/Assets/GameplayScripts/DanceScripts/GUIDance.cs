@@ -6,7 +6,7 @@ public class GUIDance : GUIScrollWindow
 	public Girl girl;
 	public string savedMood;
 	
-	public override void Start() {
+	public virtual void Start() {
 		Create(0,32,DB.width,DB.height-32);
 		LeftIn(0.25f);
 		GameObject go = GameObject.Find("Manami");
@@ -15,7 +15,7 @@ public class GUIDance : GUIScrollWindow
 		girl.SetMood("Gimon");
 	}
 	
-	public override void MessageCallback(string s) {
+	public virtual void MessageCallback(string s) {
 		if(s=="好的") {
 			int ep = EncryptedPlayerPrefs.GetInt("EP");
 			int lv = EncryptedPlayerPrefs.GetInt("LV");
@@ -34,7 +34,7 @@ public class GUIDance : GUIScrollWindow
 		girl.SetMood(savedMood);
 	}
 	
-	public override void OnGUI() {
+	public virtual void OnGUI() {
 		BeginGUI();
 		GUILayout.BeginHorizontal();
 		if(GUILayout.Button("说明"))
