@@ -19,7 +19,7 @@ public static class Program
 				screen = Engine.ScreenText;
 				Console.WriteLine($"--- screen at frame {frame} ---\n{screen}");
 			}
-			if (Engine.QuitRequested) {
+			if (Engine.QuitRequests > 0) {
 				Console.WriteLine($"The game asked to quit at frame {frame}.");
 				return;
 			}

@@ -21,8 +21,8 @@ namespace UnityEngine
 		internal static int frame;
 		internal static double time;
 
-		// Whether the game has called Application.Quit.
-		public static bool QuitRequested { get; internal set; }
+		// How many times the game has called Application.Quit.
+		public static int QuitRequests { get; internal set; }
 
 		// The text that the last frame's OnGUI calls wrote.
 		public static string ScreenText => string.Join("\n", GUILayout.lastScreen);
@@ -50,7 +50,7 @@ namespace UnityEngine
 			touches = new Touch[0];
 			frame = 0;
 			time = 0;
-			QuitRequested = false;
+			QuitRequests = 0;
 			GUILayout.lastScreen.Clear();
 			Resources.cache.Clear();
 			PlayerPrefs.Reload();
@@ -184,7 +184,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static void Quit() => Engine.QuitRequested = true;
+		public static void Quit() => Engine.QuitRequests++;
 
 		public static void CaptureScreenshot(string filename)
 		{

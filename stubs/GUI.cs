@@ -139,6 +139,7 @@ namespace UnityEngine
 				slider = null;
 			}
 			slidersSeen++;
+			value = Mathf.Clamp(value, leftValue, rightValue);
 			Write("<" + value.ToString("0.00") + ">");
 			return value;
 		}

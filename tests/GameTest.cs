@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -21,9 +22,19 @@ public abstract class GameTest : IDisposable
 	protected static void Restart()
 	{
 		Engine.Reset();
-		typeof(DB).TypeInitializer.Invoke(null, null);
-		typeof(GUIWindow).TypeInitializer.Invoke(null, null);
+		RunStaticConstructor(typeof(DB));
+		RunStaticConstructor(typeof(GUIWindow));
 		Anim.IK.miku = false;
+	}
+
+	// Reflection runs a type initializer only once; a call emitted in IL runs it again.
+	static void RunStaticConstructor(Type type)
+	{
+		DynamicMethod method = new DynamicMethod("Restart" + type.Name, null, Type.EmptyTypes, type.Module, true);
+		ILGenerator il = method.GetILGenerator();
+		il.Emit(OpCodes.Call, type.TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		method.Invoke(null, null);
 	}
 
 	// The scene the game ships: a main camera with Game, stepped until Manami has started.
