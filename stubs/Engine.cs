@@ -156,7 +156,7 @@ namespace UnityEngine
 
 	public enum KeyCode { Return, Escape }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{

@@ -65,7 +65,9 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Transform[] bones { get; set; } = new Transform[0];
+		Transform[] boneArray = new Transform[0];
+
+		public Transform[] bones { get => (Transform[])boneArray.Clone(); set => boneArray = (Transform[])value.Clone(); }
 		public Mesh sharedMesh { get; set; }
 		public bool updateWhenOffscreen { get; set; }
 

@@ -132,7 +132,7 @@ namespace UnityEngine
 		AudioClip playing;
 		bool paused = true;
 
-		public AudioClip clip { get => playing; set { playing = value; paused = true; time = 0; } }
+		public AudioClip clip { set { playing = value; paused = true; time = 0; } }
 		public bool isPlaying => !paused;
 		public float time { get; private set; }
 		public void Play() => paused = playing == null;

@@ -289,6 +289,7 @@ public class Util
 				
 				bw.boneIndex0 = replaceId;
 				bw.weight0 = 1;
+				boneWeights[id] = bw;
 			}
 			else
 			{
