@@ -51,7 +51,7 @@ public class AnimClip : ScriptableObject {
     }
   }
   
-  public void CreateClip(float start, float end){
+  public AnimClip CreateClip(float start, float end){
     AnimClip clip = (AnimClip) ScriptableObject.CreateInstance(typeof(AnimClip));
     for (int i=0; i<bones.Count; i++){
       AnimBone bone = bones[i];
@@ -69,6 +69,7 @@ public class AnimClip : ScriptableObject {
         }
       }
     }
+    return clip;
   }
   
   [System.Serializable]
