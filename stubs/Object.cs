@@ -105,7 +105,7 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
 
 		// A class by its plain name: the engine's own or a game script.
-		static Type FindType(string className) =>
+		internal static Type FindType(string className) =>
 			AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className) ?? a.GetType("UnityEngine." + className)).First(t => t != null);
 
 		internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)

@@ -110,7 +110,7 @@ namespace UnityEngine
 
 		static Object LoadScriptableObject(JsonElement json)
 		{
-			Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(json.GetProperty("class").GetString())).First(t => t != null);
+			Type type = GameObject.FindType(json.GetProperty("class").GetString());
 			ScriptableObject asset = ScriptableObject.CreateInstance(type);
 			JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 			foreach (JsonProperty field in json.EnumerateObject().Where(f => f.Name != "class")) {
