@@ -52,6 +52,8 @@ namespace UnityEngine
 			time = 0;
 			QuitRequests = 0;
 			GUILayout.lastScreen.Clear();
+			GUILayout.nextClick = null;
+			GUILayout.nextSlider = null;
 			Resources.cache.Clear();
 			PlayerPrefs.Reload();
 		}

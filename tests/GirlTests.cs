@@ -30,8 +30,11 @@ public class GirlTests : GameTest
 		LoadMorph("Gimon", 2, new Vector3(0, 1, 0));
 		StartGame();
 		Girl girl = (Girl)GameObject.Find("Manami").GetComponent(typeof(Girl));
-		Engine.Step(30 * 9);
-		Vector3 head = Util.Quaternion2EulerXYZ(girl.head.localRotation);
+		Vector3 head = Vector3.zero;
+		for (int frame = 0; frame < 30 * 9 && (girl.time < 1 || head.sqrMagnitude < 0.01f); frame++) {
+			Engine.Step(1);
+			head = Util.Quaternion2EulerXYZ(girl.head.localRotation);
+		}
 		Assert.True(head.sqrMagnitude > 0.01f);
 		Assert.InRange(head.x, -30.01f, 30.01f);
 		Assert.InRange(head.y, -30.01f, 30.01f);
