@@ -25,7 +25,7 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		public string name;
+		internal string name;
 		public static implicit operator GUIStyle(string styleName) => new GUIStyle { name = styleName };
 	}
 
