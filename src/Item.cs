@@ -38,6 +38,6 @@ public class Item {
     return (b.price - a.price);
   }
   public virtual void Check(){
-    if (price != (xp + ep + mp) * 10) Debug.Log(name + "有毛病");
+    if (price != (xp + ep + mp) * 20) Debug.Log(name + "有毛病");
   }
 }

@@ -107,7 +107,7 @@ public class DanceTests : GameTest
 		Assert.True(audio.isPlaying);
 
 		Engine.Step(300);
-		Assert.Matches(@"^\n\n完美:4\n不错:0\n一般:0\n失误:0\n金钱\+2\n经验\+2\n\[结束\]\n等级:2 2/150\n新纪录:\d+$", Engine.ScreenText);
+		Assert.Matches(@"^\n\n完美:4\n不错:0\n一般:0\n失误:0\n金钱\+2\n经验\+2\n\[结束\]\n等级:2 1/150\n新纪录:\d+$", Engine.ScreenText);
 		Engine.Click("结束");
 		Engine.Step(2);
 		Assert.Equal(new[] { 2, 1, 102 }, new[] { "LV", "XP", "MP" }.Select(EncryptedPlayerPrefs.GetInt));

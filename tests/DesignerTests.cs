@@ -57,9 +57,9 @@ public class DesignerTests : GameTest
 	[Fact]
 	public void ItemsCheckTheirPriceAndSort()
 	{
-		Item plain = (Item)DB.hairs[0], shortHair = (Item)DB.hairs[1];
-		Assert.Equal(string.Empty, Log(plain.Check));
-		Assert.Equal("短发01有毛病\n", Log(shortHair.Check));
+		Item plain = (Item)DB.hairs[0], shortHair = (Item)DB.hairs[1], overpriced = new Item("04", "短发01", 1, 10, 0, 0, 150, false);
+		Assert.Equal(string.Empty, Log(plain.Check) + Log(shortHair.Check));
+		Assert.Equal("短发01有毛病\n", Log(overpriced.Check));
 		List<Item> suits = DB.suits.Cast<Item>().ToList();
 		suits.Sort(Item.SortByPrice);
 		Assert.Equal(new[] { 1700, 0 }, new[] { suits.First().price, suits.Last().price });

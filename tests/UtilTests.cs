@@ -83,6 +83,7 @@ public class UtilTests : GameTest
 		Transform arm = Node("arm", body, Vector3.right), hand = Node("hand", arm, Vector3.right), head = Node("head", root, Vector3.up);
 		Assert.Equal("body/arm/hand", Util.GetTransformPath(hand));
 		Assert.Equal("head", Util.GetTransformPath(head));
+		Assert.Equal("model", Util.GetTransformPath(root));
 
 		GameObject[] nodes = (GameObject[])Util.RecursiveGetNodes(root.gameObject).ToBuiltin(typeof(GameObject));
 		Assert.Equal(new[] { root, body, arm, hand, head }.Select(t => t.gameObject), nodes);

@@ -119,7 +119,7 @@ public class Girl : MonoBehaviour
                 joint.secondaryAxis = t.InverseTransformDirection(new Vector3(0f, 1, 0f));
             }
         }
-        foreach (Transform child in t)
+        foreach (Transform child in new Array(t))
         {
             this.StartJointFrom(child, which, spring, springXHigh, hair);
         }
@@ -236,7 +236,7 @@ public class Girl : MonoBehaviour
                         which = "左";
                     }
                 }
-                foreach (Transform l1 in l0)
+                foreach (Transform l1 in new Array(l0))
                 {
                     this.StartJointFrom(l1, "XZ", 500, 0, which);
                 }

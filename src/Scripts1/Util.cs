@@ -216,7 +216,7 @@ public class Util
 	{
 		System.String path = t.name;
 		UnityEngine.Transform parent = t.parent;
-		while(parent.parent)
+		while(parent && parent.parent)
 		{
 			path = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(parent.name, "/"), path);
 			parent = parent.parent;

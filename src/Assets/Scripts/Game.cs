@@ -88,7 +88,7 @@ public class Game : MonoBehaviour
 
 	public virtual Texture2D RandomBG()
 	{
-		int index = UnityEngine.Random.Range(0, BGS.length - 1);
+		int index = UnityEngine.Random.Range(0, BGS.length);
 		while (true) {
 			Texture2D texture = (Texture2D)BGS[index % BGS.length];
 			if (BG != texture) {
@@ -100,7 +100,7 @@ public class Game : MonoBehaviour
 
 	public virtual void SetBGTransition()
 	{
-		BGTrans = ImageTransition.Create(UnityEngine.Random.Range(0, 6), 1f);
+		BGTrans = ImageTransition.Create(UnityEngine.Random.Range(0, 7), 1f);
 		Texture2D texture = RandomBG();
 		BG = BGTrans.SetTexture(texture, (Texture2D)BG);
 	}

@@ -36,15 +36,16 @@ public class GUIMorph : GUIScrollWindow
 	{
 		GameObject gameObject = GameObject.Find("Manami");
 		MorphManager mm = (MorphManager)gameObject.GetComponent(typeof(MorphManager));
-		if (!string.IsNullOrEmpty(playing))
+		string stopping = playing;
+		playing = name;
+		if (!string.IsNullOrEmpty(stopping))
 		{
-			yield return mm.StartCoroutine_Auto(mm.Stop(playing, string.Empty, 0.25f));
+			yield return mm.StartCoroutine_Auto(mm.Stop(stopping, string.Empty, 0.25f));
 		}
 		if (!string.IsNullOrEmpty(name))
 		{
 			yield return mm.StartCoroutine_Auto(mm.Play(name, string.Empty, 0.25f));
 		}
-		playing = name;
 	}
 
 	public override void Close()

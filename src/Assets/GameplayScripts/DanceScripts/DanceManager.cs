@@ -310,7 +310,7 @@ public class DanceManager : MonoBehaviour {
 			Vector3 scaleV = new Vector3(scale,scale,1);
 			if(levelUp) {
 				GUI.matrix = DB.matrixUI * Matrix4x4.TRS(new Vector3(r.x+4,r.y+4,0),Quaternion.identity,scaleV);
-				GUI.Label(r2,"等级:"+level+" "+addXP+"/"+DB.MaxXP(level));
+				GUI.Label(r2,"等级:"+level+" "+xp+"/"+DB.MaxXP(level));
 			}
 			if(dance.highScore<score) {
 				GUI.matrix = DB.matrixUI * Matrix4x4.TRS(new Vector3(r.x+4,r.y+30,0),Quaternion.identity,scaleV);
