@@ -10,7 +10,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		internal readonly Dictionary<string, Func<object[], object>> methods = new Dictionary<string, Func<object[], object>>();
 		internal readonly Dictionary<string, object> fields = new Dictionary<string, object>();
@@ -19,6 +19,13 @@ namespace UnityEngine
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) => (ReturnType)methods[methodName](args);
 		public FieldType Get<FieldType>(string fieldName) => (FieldType)fields[fieldName];
 		public FieldType GetStatic<FieldType>(string fieldName) => (FieldType)fields[fieldName];
+
+		// Releases the reference to the Java object: the wrapper answers no call after this.
+		public void Dispose()
+		{
+			methods.Clear();
+			fields.Clear();
+		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

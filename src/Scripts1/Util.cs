@@ -312,8 +312,8 @@ public class Util
 	
 	public static  System.String GetAndroidID()
 	{
-		UnityEngine.AndroidJavaObject currentActivity = GetMainActivity();
-		return currentActivity.Call<System.String>("getAndroidID");
+		using (UnityEngine.AndroidJavaObject currentActivity = GetMainActivity())
+			return currentActivity.Call<System.String>("getAndroidID");
 	}
 
 }
