@@ -24,27 +24,20 @@ public class MorphManager : UnityEngine.MonoBehaviour
 			StateDict[name] = new UnityScript.Lang.Array();
 		}
 
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(node);
-		while(enumerator.MoveNext())
+		foreach(UnityEngine.Transform subNode in node)
 		{
-			System.Object subNode = enumerator.Current;
-			RecursiveCollectMeshFilter((UnityEngine.Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(subNode, typeof(UnityEngine.Transform)));
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, subNode);
+			RecursiveCollectMeshFilter(subNode);
 		}
 	}
 
 	public virtual  System.Collections.IEnumerator Play(System.String name, System.String frame, float dura)
 	{
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(morphs);
-		while(enumerator.MoveNext())
+		foreach(Morph morph in morphs)
 		{
-			Morph morph = (Morph)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(Morph));
-			if((morph.Name == name) || (morph.Name == Boo.Lang.Runtime.RuntimeServices.op_Addition(name, frame)))
+			if((morph.Name == name) || (morph.Name == name + frame))
 			{
 				StateDict[morph.Group].Add(morph);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, morph);
 				morph.FadeIn(dura);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, morph);
 			}
 		}
 		
@@ -53,14 +46,11 @@ public class MorphManager : UnityEngine.MonoBehaviour
 	
 	public virtual  System.Collections.IEnumerator Stop(System.String name, System.String frame, float dura)
 	{
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(morphs);
-		while(enumerator.MoveNext())
+		foreach(Morph morph in morphs)
 		{
-			Morph morph = (Morph)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(Morph));
-			if((morph.Name == name) || (morph.Name == Boo.Lang.Runtime.RuntimeServices.op_Addition(name, frame)))
+			if((morph.Name == name) || (morph.Name == name + frame))
 			{
 				morph.FadeOut(dura);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, morph);
 			}
 		}
 		
@@ -69,19 +59,17 @@ public class MorphManager : UnityEngine.MonoBehaviour
 
 	public virtual  void  Update()
 	{
-		System.Collections.Generic.Dictionary<System.String, UnityScript.Lang.Array>.Enumerator enumerator = StateDict.GetEnumerator();
-		while (enumerator.MoveNext())
+		foreach (System.Collections.Generic.KeyValuePair<System.String, UnityScript.Lang.Array> entry in StateDict)
 		{
-			System.Collections.Generic.KeyValuePair<System.String, UnityScript.Lang.Array> entry = enumerator.Current;
 			UnityEngine.Mesh src = SourceDict[entry.Key];
 			UnityEngine.Mesh target = TargetDict[entry.Key];
 			UnityEngine.Vector3[] points = src.vertices;
-			UnityScript.Lang.Array disable = entry.Value;
-			for (int i = 0; i < disable.length; )
+			UnityScript.Lang.Array active = entry.Value;
+			for (int i = 0; i < active.length; )
 			{
-				Morph morph = (Morph)Boo.Lang.Runtime.RuntimeServices.Coerce(disable[i], typeof(Morph));	
+				Morph morph = (Morph)active[i];
 				if(morph.UpdateMorph(points))
-					disable.RemoveAt(i);
+					active.RemoveAt(i);
 				else
 					i++;
 			}

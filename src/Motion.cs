@@ -13,26 +13,17 @@ public class Motion : UnityEngine.MonoBehaviour
 	
 	public virtual  void  Update()
 	{
-		PMDBone pmd = null;
-		PassiveBone passive = null;
-		UnityEngine.GameObject go = null;
 		int currentFrame = ((int)(UnityEngine.Time.time * 30));
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(miku);
-		while(enumerator.MoveNext())
+		foreach(UnityEngine.GameObject go in miku)
 		{
-			go = (UnityEngine.GameObject)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(UnityEngine.GameObject));
-			pmd = ((PMDBone)go.GetComponent(typeof(PMDBone)));
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, go);
+			PMDBone pmd = ((PMDBone)go.GetComponent(typeof(PMDBone)));
 			if(pmd)
 				pmd.GotoFrame(currentFrame);
 		}
 		
-		System.Collections.IEnumerator enumerator2 = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(manami);
-		while(enumerator2.MoveNext())
+		foreach(UnityEngine.GameObject go in manami)
 		{
-			go = (UnityEngine.GameObject)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator2.Current, typeof(UnityEngine.GameObject));
-			passive = ((PassiveBone)go.GetComponent(typeof(PassiveBone)));
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator2, go);
+			PassiveBone passive = ((PassiveBone)go.GetComponent(typeof(PassiveBone)));
 			if(passive)
 				passive.Sync();
 		}

@@ -17,36 +17,36 @@ public class Util
 
 	public static  Util.RaySphereResult RaySphereTest2D(UnityEngine.Vector2 origin, UnityEngine.Vector2 direction, UnityEngine.Vector2 center, float radius)
 	{
-		UnityEngine.Vector2 vec2 = (origin - center);
-		float b = (0 - UnityEngine.Vector2.Dot(vec2, direction));
-		float radicand = (((b * b) - UnityEngine.Vector2.Dot(vec2, vec2)) + (radius * radius));
+		UnityEngine.Vector2 offset = (origin - center);
+		float b = (0 - UnityEngine.Vector2.Dot(offset, direction));
+		float radicand = (((b * b) - UnityEngine.Vector2.Dot(offset, offset)) + (radius * radius));
 		if (!(radicand >= 0))
 			return null;
-		radicand = ((float)UnityEngine.Mathf.Sqrt(radicand));
+		radicand = UnityEngine.Mathf.Sqrt(radicand);
 		return new Util.RaySphereResult((b - radicand), (b + radicand));
 	}
 	
 	public static  Util.RaySphereResult RaySphereTest(UnityEngine.Ray ray, UnityEngine.Vector3 center, float radius)
 	{
-		UnityEngine.Vector3 direction = (ray.origin - center);
-		float b = (0 - UnityEngine.Vector3.Dot(direction, ray.direction));
-		float radicand = (((b * b) - UnityEngine.Vector3.Dot(direction, direction)) + (radius * radius));
+		UnityEngine.Vector3 offset = (ray.origin - center);
+		float b = (0 - UnityEngine.Vector3.Dot(offset, ray.direction));
+		float radicand = (((b * b) - UnityEngine.Vector3.Dot(offset, offset)) + (radius * radius));
 		if (!(radicand >= 0))
 			return null;
-		radicand = ((float)UnityEngine.Mathf.Sqrt(radicand));
+		radicand = UnityEngine.Mathf.Sqrt(radicand);
 		return new Util.RaySphereResult((b - radicand), (b + radicand));
 	}
 	
 	public static  UnityEngine.Quaternion QuaternionFromMatrix(UnityEngine.Matrix4x4 m)
 	{
 		UnityEngine.Quaternion q = default(UnityEngine.Quaternion);
-		q.w = (((float)UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 + m[0,0]) + m[1,1]) + m[2,2]))) / 2);
-		q.x = (((float)UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 + m[0,0]) - m[1,1]) - m[2,2]))) / 2);
-		q.y = (((float)UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 - m[0,0]) + m[1,1]) - m[2,2]))) / 2);
-		q.z = (((float)UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 - m[0,0]) - m[1,1]) + m[2,2]))) / 2);
-		q.x *= (float)UnityEngine.Mathf.Sign(q.x * (m[2,1] - m[1,2]));
-		q.y *= (float)UnityEngine.Mathf.Sign(q.y * (m[0,2] - m[2,0]));
-		q.z *= (float)UnityEngine.Mathf.Sign(q.z * (m[1,0] - m[0,1]));
+		q.w = (UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 + m[0,0]) + m[1,1]) + m[2,2])) / 2);
+		q.x = (UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 + m[0,0]) - m[1,1]) - m[2,2])) / 2);
+		q.y = (UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 - m[0,0]) + m[1,1]) - m[2,2])) / 2);
+		q.z = (UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Max(0, ((1 - m[0,0]) - m[1,1]) + m[2,2])) / 2);
+		q.x *= UnityEngine.Mathf.Sign(q.x * (m[2,1] - m[1,2]));
+		q.y *= UnityEngine.Mathf.Sign(q.y * (m[0,2] - m[2,0]));
+		q.z *= UnityEngine.Mathf.Sign(q.z * (m[1,0] - m[0,1]));
 		return q;
 	}
 	
@@ -58,49 +58,31 @@ public class Util
 	public static  UnityEngine.Vector3 Quaternion2EulerXYZ(UnityEngine.Quaternion q)
 	{
 		UnityEngine.Vector3 euler = new UnityEngine.Vector3();
-		float r11 = default(float);
-		float r21 = default(float);
-		float r31 = default(float);
-		float r32 = default(float);
-		r11 = q.w * q.w;
-		r21 = q.x * q.x;
-		r31 = q.y * q.y;
-		r32 = q.z * q.z;
-		euler.x = UnityEngine.Mathf.Atan2(2f * ((q.y * q.z) + (q.x * q.w)), -r21 - r31 + r32 + r11);
+		float sqw = q.w * q.w;
+		float sqx = q.x * q.x;
+		float sqy = q.y * q.y;
+		float sqz = q.z * q.z;
+		euler.x = UnityEngine.Mathf.Atan2(2f * ((q.y * q.z) + (q.x * q.w)), -sqx - sqy + sqz + sqw);
 		euler.y = UnityEngine.Mathf.Asin(-2f * ((q.x * q.z) - (q.y * q.w)));
-		euler.z = UnityEngine.Mathf.Atan2(2f * ((q.x * q.y) + (q.z * q.w)), r21 - r31 - r32 + r11);
+		euler.z = UnityEngine.Mathf.Atan2(2f * ((q.x * q.y) + (q.z * q.w)), sqx - sqy - sqz + sqw);
 		return new UnityEngine.Vector3(euler.x * UnityEngine.Mathf.Rad2Deg, euler.y * UnityEngine.Mathf.Rad2Deg, euler.z * UnityEngine.Mathf.Rad2Deg);
 	}
 	
 	public static  void RecursiveSetLayer(UnityEngine.GameObject go, int layer)
 	{
 		go.layer = layer;
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(go.transform);
-		for(;;)
+		foreach(UnityEngine.Transform t in go.transform)
 		{
-			if(!(enumerator.MoveNext()))
-			{
-				break;
-			}
-			UnityEngine.Transform t = ((UnityEngine.Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(UnityEngine.Transform)));
 			RecursiveSetLayer(t.gameObject, layer);
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, t);
 		}
 	}
 	
 	public static  void RecursiveGetNodes(UnityEngine.GameObject go, UnityScript.Lang.Array array)
 	{
 		array.Add(go);
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(go.transform);
-		for(;;)
+		foreach(UnityEngine.Transform t in go.transform)
 		{
-			if(!(enumerator.MoveNext()))
-			{
-				break;
-			}
-			UnityEngine.Transform t = ((UnityEngine.Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(UnityEngine.Transform)));
 			RecursiveGetNodes(t.gameObject, array);
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, t);
 		}
 	}
 
@@ -149,12 +131,9 @@ public class Util
 	{
 		System.IO.StreamWriter sw = new System.IO.StreamWriter(file + ".txt");
 		sw.WriteLine(("var " + file) + ":Hashtable={");
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(hash);
-		while(enumerator.MoveNext())
+		foreach(System.Collections.DictionaryEntry entry in hash)
 		{
-			System.Collections.DictionaryEntry entry = (System.Collections.DictionaryEntry)enumerator.Current;
 			sw.WriteLine((((("\"" + entry.Key) + "\":\"") + entry.Value) + "\","));
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, entry);
 		}
 		
 		sw.WriteLine("};");
@@ -166,12 +145,9 @@ public class Util
 	{
 		UnityEngine.Vector3 moveDelta = (position - t.position);
 		t.position = position;
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(t);
-		while(enumerator.MoveNext())
+		foreach(UnityEngine.Transform child in t)
 		{
-			UnityEngine.Transform child = ((UnityEngine.Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(enumerator.Current, typeof(UnityEngine.Transform)));
 			child.position -= moveDelta;
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, child);
 		}
 	}
 	
@@ -203,7 +179,7 @@ public class Util
 			{
 				break;
 			}
-			else if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(array[i], obj))
+			else if(Equals(array[i], obj))
 			{
 				return i;
 			}
@@ -218,7 +194,7 @@ public class Util
 		UnityEngine.Transform parent = t.parent;
 		while(parent && parent.parent)
 		{
-			path = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(parent.name, "/"), path);
+			path = parent.name + "/" + path;
 			parent = parent.parent;
 		}
 		return path;
