@@ -1,5 +1,5 @@
 // Stand-in for the UnityScript and Boo runtimes that scripts converted from UnityScript call:
-// UnityScript.Lang.Array (a list of any objects), UnityRuntimeServices and Boo.Lang.Runtime.RuntimeServices.
+// UnityScript.Lang.Array (a list of any objects) and Boo.Lang.Runtime.RuntimeServices (the `in` operator).
 using System;
 using System.Collections;
 
@@ -33,28 +33,12 @@ namespace UnityScript.Lang
 			return builtin;
 		}
 	}
-
-	public static class UnityRuntimeServices
-	{
-		public static IEnumerator GetEnumerator(object obj) => ((IEnumerable)obj).GetEnumerator();
-
-		// Writes a changed value-type loop variable back into its collection; the scripts only loop over
-		// references, so there is nothing to write.
-		public static void Update(IEnumerator enumerator, object newValue) { }
-	}
 }
 
 namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		public static object Coerce(object value, Type toType) =>
-			value == null || toType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, toType);
-
-		public static bool EqualityOperator(object lhs, object rhs) => Equals(lhs, rhs);
-		public static string op_Addition(object lhs, string rhs) => lhs + rhs;
-		public static string op_Addition(string lhs, object rhs) => lhs + rhs;
-		public static string op_Addition(string lhs, string rhs) => lhs + rhs;
 		public static bool op_Member(object lhs, IList rhs) => rhs.Contains(lhs);
 	}
 }

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using UnityScript.Lang;
-
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class GUIMakeup : GUIScrollWindow
@@ -19,8 +16,8 @@ public class GUIMakeup : GUIScrollWindow
 	{
 		Create(0.0f, 32.0f, DB.width, DB.height - 32);
 		RightIn(0.25f);
-		GameObject gameObject = GameObject.Find("Manami");
-		girl = (Girl)gameObject.GetComponent(typeof(Girl));
+		GameObject manami = GameObject.Find("Manami");
+		girl = (Girl)manami.GetComponent(typeof(Girl));
 		savedMood = girl.mood;
 		girl.SetMood("Gimon");
 		SetItems(DB.suits);
@@ -30,22 +27,21 @@ public class GUIMakeup : GUIScrollWindow
 	{
 		currentItems = items;
 		Game cameraControl = (Game)Camera.main.GetComponent(typeof(Game));
-		UnityScript.Lang.Array array = items;
-		if (RuntimeServices.EqualityOperator(array, DB.hairs))
+		if (items == DB.hairs)
 		{
 			currentItem = DB.hair;
 			cameraControl.HeadView();
 		}
 		else
 		{
-			if (RuntimeServices.EqualityOperator(array, DB.suits))
+			if (items == DB.suits)
 			{
 				currentItem = DB.suit;
 				cameraControl.BodyView();
 			}
 			else
 			{
-				if (RuntimeServices.EqualityOperator(array, DB.shoes))
+				if (items == DB.shoes)
 				{
 					currentItem = DB.shoe;
 					cameraControl.FeetView();
@@ -56,10 +52,9 @@ public class GUIMakeup : GUIScrollWindow
 
 	public virtual void SetItem(Item item)
 	{
-		UnityScript.Lang.Array array = currentItems;
-		if (RuntimeServices.EqualityOperator(array, DB.hairs))
+		if (currentItems == DB.hairs)
 		{
-			if (!RuntimeServices.EqualityOperator(currentItem, item))
+			if (currentItem != item)
 			{
 				girl.SetHair(item.id);
 			}
@@ -71,9 +66,9 @@ public class GUIMakeup : GUIScrollWindow
 		}
 		else
 		{
-			if (RuntimeServices.EqualityOperator(array, DB.suits))
+			if (currentItems == DB.suits)
 			{
-				if (!RuntimeServices.EqualityOperator(currentItem, item))
+				if (currentItem != item)
 				{
 					girl.SetSuit(item.id);
 				}
@@ -85,9 +80,9 @@ public class GUIMakeup : GUIScrollWindow
 			}
 			else
 			{
-				if (RuntimeServices.EqualityOperator(array, DB.shoes))
+				if (currentItems == DB.shoes)
 				{
-					if (!RuntimeServices.EqualityOperator(currentItem, item))
+					if (currentItem != item)
 					{
 						girl.SetShoe(item.id);
 					}
@@ -99,7 +94,7 @@ public class GUIMakeup : GUIScrollWindow
 				}
 			}
 		}
-		if (!RuntimeServices.EqualityOperator(currentItem, item))
+		if (currentItem != item)
 		{
 			Resources.UnloadUnusedAssets();
 		}
@@ -109,20 +104,19 @@ public class GUIMakeup : GUIScrollWindow
 	public virtual void FinishTryItem()
 	{
 		expand = true;
-		UnityScript.Lang.Array array = currentItems;
-		if (RuntimeServices.EqualityOperator(array, DB.hairs))
+		if (currentItems == DB.hairs)
 		{
 			girl.SetHair(DB.hair.id);
 		}
 		else
 		{
-			if (RuntimeServices.EqualityOperator(array, DB.suits))
+			if (currentItems == DB.suits)
 			{
 				girl.SetSuit(DB.suit.id);
 			}
 			else
 			{
-				if (RuntimeServices.EqualityOperator(array, DB.shoes))
+				if (currentItems == DB.shoes)
 				{
 					girl.SetShoe(DB.shoe.id);
 				}
@@ -148,7 +142,7 @@ public class GUIMakeup : GUIScrollWindow
 
 	public virtual void ResetHair(Item hair)
 	{
-		Material material = (Material)Resources.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Hair/", hair.id), "/Materials/Colorable"));
+		Material material = (Material)Resources.Load("Hair/" + hair.id + "/Materials/Colorable");
 		material.color = new Color(0.35f, 0.3f, 0.25f);
 	}
 
@@ -201,7 +195,7 @@ public class GUIMakeup : GUIScrollWindow
 				SetItems(DB.shoes);
 			}
 			GUILayout.EndHorizontal();
-			if (RuntimeServices.EqualityOperator(currentItems, DB.hairs))
+			if (currentItems == DB.hairs)
 			{
 				scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(width), GUILayout.Height(DB.height - 186.0f));
 			}
@@ -211,7 +205,7 @@ public class GUIMakeup : GUIScrollWindow
 			}
 			for (int i = 0; i < currentItems.length; i++)
 			{
-				Item item = (Item)RuntimeServices.Coerce(currentItems[i], typeof(Item));
+				Item item = (Item)currentItems[i];
 				int levelGap = item.lv - EncryptedPlayerPrefs.GetInt("LV");
 				if (levelGap > 1)
 				{
@@ -220,44 +214,44 @@ public class GUIMakeup : GUIScrollWindow
 				GUILayout.BeginVertical("Box");
 				GUILayout.BeginHorizontal();
 				GUILayout.Label(item.name, GUI.skin.GetStyle("Text_Left"));
-				GUILayout.Label(RuntimeServices.op_Addition(item.price, "G"), GUI.skin.GetStyle("Text_Right"));
+				GUILayout.Label(item.price + "G", GUI.skin.GetStyle("Text_Right"));
 				GUILayout.EndHorizontal();
 				if (item.ep > 0.0f)
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("减少", item.ep.ToString("#.0")), "%体能消耗"));
+					GUILayout.Label("减少" + item.ep.ToString("#.0") + "%体能消耗");
 				}
 				else
 				{
 					if (item.ep < 0.0f)
 					{
-						GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("增加", (-item.ep).ToString("#.0")), "%体能消耗"));
+						GUILayout.Label("增加" + (-item.ep).ToString("#.0") + "%体能消耗");
 					}
 				}
 				if (item.xp > 0.0f)
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("增加", item.xp.ToString("#.0")), "%经验奖励"));
+					GUILayout.Label("增加" + item.xp.ToString("#.0") + "%经验奖励");
 				}
 				else
 				{
 					if (item.xp < 0.0f)
 					{
-						GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("减少", (-item.xp).ToString("#.0")), "%经验奖励"));
+						GUILayout.Label("减少" + (-item.xp).ToString("#.0") + "%经验奖励");
 					}
 				}
 				if (item.mp > 0.0f)
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("增加", item.mp.ToString("#.0")), "%现金奖励"));
+					GUILayout.Label("增加" + item.mp.ToString("#.0") + "%现金奖励");
 				}
 				else
 				{
 					if (item.mp < 0.0f)
 					{
-						GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("减少", (-item.mp).ToString("#.0")), "%现金奖励"));
+						GUILayout.Label("减少" + (-item.mp).ToString("#.0") + "%现金奖励");
 					}
 				}
 				if (levelGap <= 0)
 				{
-					if (RuntimeServices.EqualityOperator(item, currentItem))
+					if (item == currentItem)
 					{
 						GUILayout.Label("正在使用", GUI.skin.GetStyle("Text_Center"));
 					}
@@ -283,15 +277,15 @@ public class GUIMakeup : GUIScrollWindow
 				}
 				else
 				{
-					GUILayout.Label(RuntimeServices.op_Addition(RuntimeServices.op_Addition("(", item.lv), "级解锁)"), GUI.skin.GetStyle("Text_Center"));
+					GUILayout.Label("(" + item.lv + "级解锁)", GUI.skin.GetStyle("Text_Center"));
 				}
 				GUILayout.EndVertical();
 			}
 			GUILayout.EndScrollView();
 			scrollRect = GUILayoutUtility.GetLastRect();
-			if (RuntimeServices.EqualityOperator(currentItems, DB.hairs))
+			if (currentItems == DB.hairs)
 			{
-				Material material = (Material)Resources.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Hair/", currentItem.id), "/Materials/Colorable"));
+				Material material = (Material)Resources.Load("Hair/" + currentItem.id + "/Materials/Colorable");
 				GUILayout.BeginVertical("Box");
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("红", GUILayout.Width(16.0f));
@@ -315,14 +309,11 @@ public class GUIMakeup : GUIScrollWindow
 				material.color = colorB;
 				GUILayout.EndHorizontal();
 				GUILayout.EndVertical();
-				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(girl.hairMaterials);
-				while (enumerator.MoveNext())
+				foreach (Material hairMaterial in girl.hairMaterials)
 				{
-					Material hairMaterial = (Material)RuntimeServices.Coerce(enumerator.Current, typeof(Material));
 					if (hairMaterial.name == "Colorable (Instance)")
 					{
 						hairMaterial.color = material.color;
-						UnityRuntimeServices.Update(enumerator, hairMaterial);
 					}
 				}
 			}
@@ -330,7 +321,7 @@ public class GUIMakeup : GUIScrollWindow
 		else
 		{
 			GUILayout.BeginHorizontal();
-			if (GUILayout.Button(RuntimeServices.op_Addition(currentItem.price, "G购买")))
+			if (GUILayout.Button(currentItem.price + "G购买"))
 			{
 				GUIMessage message = (GUIMessage)gameObject.AddComponent(typeof(GUIMessage));
 				if (EncryptedPlayerPrefs.GetInt("MP") < currentItem.price)
@@ -344,7 +335,7 @@ public class GUIMakeup : GUIScrollWindow
 				}
 				else
 				{
-					message.Init(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("您愿意花", currentItem.price), "G购买"), currentItem.name), "吗？"), new string[]
+					message.Init("您愿意花" + currentItem.price + "G购买" + currentItem.name + "吗？", new string[]
 					{
 						"好的",
 						"算了"

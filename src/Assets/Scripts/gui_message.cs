@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-using UnityScript.Lang;
-
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class GUIMessage : GUIWindow
@@ -48,14 +45,11 @@ public class GUIMessage : GUIWindow
 		GUILayout.Label("提示");
 		GUILayout.Label(msg);
 		GUILayout.BeginHorizontal();
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(buttons);
-		while (enumerator.MoveNext())
+		foreach (string text in buttons)
 		{
-			string text = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
 			if (GUILayout.Button(text))
 			{
 				SendMessage("MessageCallback", text);
-				UnityRuntimeServices.Update(enumerator, text);
 				Close();
 			}
 		}

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using UnityScript.Lang;
-
 using System;
 using Boo.Lang.Runtime;
 
@@ -18,15 +16,11 @@ public class GUIMorph : GUIScrollWindow
 	{
 		Create(0.0f, 32.0f, DB.width, DB.height - 32);
 		BottomIn(0.25f);
-		UnityScript.Lang.Array array = Resources.FindObjectsOfTypeAll(typeof(Morph));
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(array);
-		while (enumerator.MoveNext())
+		foreach (Morph morph in Resources.FindObjectsOfTypeAll(typeof(Morph)))
 		{
-			Morph morph = (Morph)RuntimeServices.Coerce(enumerator.Current, typeof(Morph));
 			if (!RuntimeServices.op_Member(morph.Name, names))
 			{
 				names.Add(morph.Name);
-				UnityRuntimeServices.Update(enumerator, morph);
 			}
 		}
 		names.Sort();
@@ -34,8 +28,8 @@ public class GUIMorph : GUIScrollWindow
 
 	public virtual IEnumerator SetMorph(string name)
 	{
-		GameObject gameObject = GameObject.Find("Manami");
-		MorphManager mm = (MorphManager)gameObject.GetComponent(typeof(MorphManager));
+		GameObject manami = GameObject.Find("Manami");
+		MorphManager mm = (MorphManager)manami.GetComponent(typeof(MorphManager));
 		string stopping = playing;
 		playing = name;
 		if (!string.IsNullOrEmpty(stopping))
@@ -71,14 +65,11 @@ public class GUIMorph : GUIScrollWindow
 			}
 			GUILayout.EndHorizontal();
 			scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(width), GUILayout.Height(height));
-			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(names);
-			while (enumerator.MoveNext())
+			foreach (string text in names)
 			{
-				string text = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
 				if (GUILayout.Button(text))
 				{
 					StartCoroutine_Auto(SetMorph(text));
-					UnityRuntimeServices.Update(enumerator, text);
 				}
 			}
 			GUILayout.EndScrollView();

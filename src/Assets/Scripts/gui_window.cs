@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 
-using UnityScript.Lang;
-
-using Boo.Lang.Runtime;
-
 [Serializable]
 public class GUIWindow : MonoBehaviour
 {
@@ -31,12 +27,7 @@ public class GUIWindow : MonoBehaviour
 		GUIWindow result;
 		if (count > index)
 		{
-			object obj = windows[count - 1 - index];
-			if (!(obj is GUIWindow))
-			{
-				obj = RuntimeServices.Coerce(obj, typeof(GUIWindow));
-			}
-			result = (GUIWindow)obj;
+			result = (GUIWindow)windows[count - 1 - index];
 		}
 		else
 		{
@@ -158,7 +149,7 @@ public class GUIWindow : MonoBehaviour
 		yield return new WaitForSeconds(s);
 		for (int i = 0; i < windows.length; i++)
 		{
-			if (RuntimeServices.EqualityOperator(windows[i], this))
+			if (Equals(windows[i], this))
 			{
 				windows.RemoveAt(i);
 				break;
@@ -186,12 +177,9 @@ public class GUIWindow : MonoBehaviour
 
 	public virtual void PrintStack()
 	{
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(windows);
-		while (enumerator.MoveNext())
+		foreach (GUIWindow window in windows)
 		{
-			GUIWindow window = (GUIWindow)RuntimeServices.Coerce(enumerator.Current, typeof(GUIWindow));
 			Debug.Log(window);
-			UnityRuntimeServices.Update(enumerator, window);
 		}
 	}
 }
