@@ -109,7 +109,7 @@ public class AnimClip : ScriptableObject {
           data.index = data.index + 1;
         } else {
           if (i > 0){
-            float rate = ((float) 1) * (time - times[i-1]) / (times[i] - times[i-1]);
+            float rate = (time - times[i-1]) / (times[i] - times[i-1]);
             return Vector3.Lerp(positions[i-1], positions[i], rate);
           } else {
             return positions[0];
@@ -127,7 +127,7 @@ public class AnimClip : ScriptableObject {
           data.index = data.index + 1;
         } else {
           if (i > 0){
-            float rate = ((float) 1) * (time - times[i-1]) / (times[i] - times[i-1]);
+            float rate = (time - times[i-1]) / (times[i] - times[i-1]);
             return Quaternion.Slerp(rotations[i-1], rotations[i], rate);
           } else {
             return rotations[0];

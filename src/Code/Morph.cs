@@ -31,14 +31,14 @@ public class Morph : ScriptableObject
 
 	public virtual void Load(string file)
 	{
-		string[] array = file.Split('/');
-		Group = array[array.Length - 2];
-		Name = array[array.Length - 1];
-		int num = Name.IndexOf("_");
-		if (num == -1) {
+		string[] parts = file.Split('/');
+		Group = parts[parts.Length - 2];
+		Name = parts[parts.Length - 1];
+		int underscore = Name.IndexOf("_");
+		if (underscore == -1) {
 			UnityEngine.Debug.Log("没有下划线！");
 		} else {
-			Name = Name.Substring(0, num);
+			Name = Name.Substring(0, underscore);
 		}
 		BinaryReader binaryReader = new BinaryReader(File.Open(file, FileMode.Open));
 		int count = binaryReader.ReadInt32();

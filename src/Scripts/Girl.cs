@@ -179,14 +179,14 @@ public class Girl : MonoBehaviour
             int digit = 0;
             for (int it = suffix.Length - 1; it >= 0; it--)
             {
-                int c = suffix[it];
-                if (c == 117 || c == 85)
+                char c = suffix[it];
+                if (c == 'u' || c == 'U')
                 {
                     upCount += 1;
                 }
-                if (digit == 0 && c >= 48 && c <= 57)
+                if (digit == 0 && c >= '0' && c <= '9')
                 {
-                    digit = c - 47;
+                    digit = c - '0' + 1;
                 }
             }
             mat.renderQueue = mat.renderQueue + 32 - (upCount * 8 - digit);
@@ -373,7 +373,7 @@ public class Girl : MonoBehaviour
             Transform shoBone = new GameObject("o01_N_Shoes").transform;
             foreach (GameObject itm in node_list)
             {
-                if ((SkinnedMeshRenderer)itm.GetComponent(typeof(SkinnedMeshRenderer)))
+                if (itm.GetComponent(typeof(SkinnedMeshRenderer)))
                 {
                     itm.transform.parent = shoBone;
                 }

@@ -61,13 +61,12 @@ public class Game : MonoBehaviour
 		int money = DB.TotalXPToLevel(lv);
 		int total = DB.TotalMoney();
 		UnityEngine.Debug.Log("全部商品总价为" + total + "元");
-		int value = money;
 		UnityEngine.Debug.Log("此时有" + money + "元现金，购买全部物品需要支付" + (total - money) + "元虚拟币");
-		int danceTime = value * 6;
-		int playTime = value * 60;
+		int danceTime = money * 6;
+		int playTime = money * 60;
 		UnityEngine.Debug.Log("跳舞时间:" + (danceTime / 3600f) + "小时");
 		UnityEngine.Debug.Log("常规游戏时间:" + (playTime / 3600f) + "小时");
-		UnityEngine.Debug.Log("如果想尽快完成全部解锁花钱恢复体力的话需要再消费" + (value - danceTime / 60) + "元虚拟币");
+		UnityEngine.Debug.Log("如果想尽快完成全部解锁花钱恢复体力的话需要再消费" + (money - danceTime / 60) + "元虚拟币");
 	}
 
 	public virtual void Start()
@@ -115,7 +114,7 @@ public class Game : MonoBehaviour
 		frameSum++;
 		timeSum += Time.deltaTime;
 		if (timeSum >= 1f) {
-			fps = (float)frameSum / timeSum;
+			fps = frameSum / timeSum;
 			frameSum = 0;
 			timeSum = 0;
 		}
@@ -142,33 +141,33 @@ public class Game : MonoBehaviour
 
 	public virtual void ResetCamera()
 	{
-		cameraTrans = (new CameraTransition(0, 18, 16f, 0, 18, 16f, 0.01f));
+		cameraTrans = new CameraTransition(0, CameraTransition.maxHeight, CameraTransition.minDist, 0, CameraTransition.maxHeight, CameraTransition.minDist, 0.01f);
 		cameraTrans.center = new Vector3(0f, 8f, 0f);
 	}
 
 	public virtual void CenterView()
 	{
 		cameraTrans.center = cameraTrans.target.position;
-		cameraTrans.endDist = 16f;
+		cameraTrans.endDist = CameraTransition.minDist;
 	}
 
 	public virtual void HeadView()
 	{
-		cameraTrans.endDist = 16f;
+		cameraTrans.endDist = CameraTransition.minDist;
 		cameraTrans.endAngle = 0f;
 		cameraTrans.endHeight = CameraTransition.maxHeight;
 	}
 
 	public virtual void BodyView()
 	{
-		cameraTrans.endDist = 16f;
+		cameraTrans.endDist = CameraTransition.minDist;
 		cameraTrans.endAngle = 0f;
 		cameraTrans.endHeight = 12f;
 	}
 
 	public virtual void FeetView()
 	{
-		cameraTrans.endDist = 16f;
+		cameraTrans.endDist = CameraTransition.minDist;
 		cameraTrans.endAngle = 0f;
 		cameraTrans.endHeight = CameraTransition.minHeight;
 	}
@@ -178,9 +177,9 @@ public class Game : MonoBehaviour
 		if (Input.touchCount > 0) {
 			Touch touch = Input.touches[0];
 			if (touch.phase == TouchPhase.Moved) {
-				Vector2 vector = (touch.deltaTime <= 0f) ? new Vector2(0f, 0f) : (touch.deltaPosition / touch.deltaTime * Time.deltaTime / DB.scaleUI);
-				cameraTrans.AddAngle(0.25f * vector.x);
-				cameraTrans.AddHeight(-0.02f * vector.y);
+				Vector2 drag = (touch.deltaTime <= 0f) ? new Vector2(0f, 0f) : (touch.deltaPosition / touch.deltaTime * Time.deltaTime / DB.scaleUI);
+				cameraTrans.AddAngle(0.25f * drag.x);
+				cameraTrans.AddHeight(-0.02f * drag.y);
 			}
 		}
 	}
@@ -213,13 +212,12 @@ public class Game : MonoBehaviour
 		message.Init(s, new UnityScript.Lang.Array(new string[1] { "确定" }));
 	}
 
-	public virtual void MessageCallback(string b)
+	public virtual void MessageCallback(string button)
 	{
 		AndroidJavaObject mainActivity = Util.GetMainActivity();
-		string text = b;
-		if (text == "免费获取") {
+		if (button == "免费获取") {
 			mainActivity.Call("showOffers");
-		} else if (text == "退出") {
+		} else if (button == "退出") {
 			Application.Quit();
 		}
 	}

@@ -124,7 +124,7 @@ public class TransitionRotate : ImageTransition {
     }
 
     override public float RotationAt(int index, float time) {
-        return 360 * (float)4 * time;
+        return 360 * 4 * time;
     }
 
     override public Color ColorAt(int index, float time) {

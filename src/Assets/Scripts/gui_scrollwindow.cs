@@ -17,12 +17,12 @@ public class GUIScrollWindow : GUIWindow
 		{
 			Touch touch = Input.touches[0];
 			Vector2 position = touch.position;
-			Vector2 vector = new Vector2(position.x / DB.scaleUI, (Screen.height - position.y) / DB.scaleUI);
+			Vector2 point = new Vector2(position.x / DB.scaleUI, (Screen.height - position.y) / DB.scaleUI);
 			TouchPhase phase = touch.phase;
 			if (phase == TouchPhase.Began)
 			{
 				Rect rect = new Rect(scrollRect.x + x, scrollRect.y + y, scrollRect.width, scrollRect.height);
-				if (rect.Contains(vector))
+				if (rect.Contains(point))
 				{
 					swipeState = 1;
 				}

@@ -72,7 +72,7 @@ public class DanceManager : MonoBehaviour {
 	 
 	public void Update() {
 		AudioSource audio = Camera.main.GetComponent<AudioSource>();
-		Game effect = Camera.main.GetComponent<Game>();
+		Game cameraControl = Camera.main.GetComponent<Game>();
 		Girl girl = GetComponent<Girl>();
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			if (!audio.isPlaying) {
@@ -80,7 +80,7 @@ public class DanceManager : MonoBehaviour {
 			}
 			else {
 				audio.Pause();
-				effect.CenterView();
+				cameraControl.CenterView();
 			}
 		}
 		else {
@@ -102,7 +102,7 @@ public class DanceManager : MonoBehaviour {
 					}
 				}
 				if (audio.time > 0) {
-					effect.FreeCamera();
+					cameraControl.FreeCamera();
 				}
 			}
 			else {
@@ -117,7 +117,7 @@ public class DanceManager : MonoBehaviour {
 					else {
 						float averageDeltaTime = (time - startTime)/cameraHit;
 						float averageError = Mathf.Abs(averageDeltaTime - deltaTime);
-						if(averageError > 0.1f) {
+						if(averageError > minError) {
 							NewCameraGroup(time);
 							girl.SetMood("Defo");
 							totalMiss ++;
@@ -148,7 +148,7 @@ public class DanceManager : MonoBehaviour {
 							StartCoroutine(SetMorph("YoroB"));
 							totalPerfect ++;
 							if(totalPerfect % 4 == 0)
-								effect.SetBGTransition();
+								cameraControl.SetBGTransition();
 						}
 						else if(scoreInGroup>=90) {
 							girl.SetMood("YoroA");
@@ -158,7 +158,7 @@ public class DanceManager : MonoBehaviour {
 							girl.SetMood("Defo");
 							totalBad ++;
 						}
-						effect.SetCameraTransition(deltaTimeInGroup);
+						cameraControl.SetCameraTransition(deltaTimeInGroup);
 					}
 					lastTime = time;
 				}

@@ -55,7 +55,7 @@ public class GUIDance : GUIScrollWindow
 				GUILayout.BeginHorizontal();
 				GUILayout.Label(dance.name,GUI.skin.GetStyle("Text_Left"));
 				int seconds = (int)Mathf.Round(dance.length);
-				GUILayout.Label(seconds/60+"分"+((int)(seconds%60)).ToString("D2")+"秒",GUI.skin.GetStyle("Text_Right"));
+				GUILayout.Label(seconds/60+"分"+(seconds%60).ToString("D2")+"秒",GUI.skin.GetStyle("Text_Right"));
 				GUILayout.EndHorizontal();
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("消耗"+needEP+"点体能");
@@ -67,7 +67,7 @@ public class GUIDance : GUIScrollWindow
 						int lv = EncryptedPlayerPrefs.GetInt("LV");
 						int mp = DB.MaxEP(lv) - ep;
 						if(GUILayout.Button(mp+"G恢复体能")) {
-							GUIMessage gui = (GUIMessage)gameObject.AddComponent<GUIMessage>();
+							GUIMessage gui = gameObject.AddComponent<GUIMessage>();
 							if(EncryptedPlayerPrefs.GetInt("MP")<mp)
 								gui.Init("现金不足，您可以选择：", new string[]{"免费获取","充值","算了"});
 							else
@@ -76,7 +76,7 @@ public class GUIDance : GUIScrollWindow
 					}
 					else {
 						if(GUILayout.Button("开始")) {
-							DanceManager dm = (DanceManager)girl.gameObject.AddComponent<DanceManager>();
+							DanceManager dm = girl.gameObject.AddComponent<DanceManager>();
 							dm.StartDance(dance);
 							LeftOut(0.25f);
 							StartCoroutine(DestroyAfterSeconds(0.25f));
