@@ -233,25 +233,25 @@ public class Game : MonoBehaviour
 
 	public virtual void BGTest()
 	{
-		GUILayout.BeginVertical("Box", new GUILayoutOption[0]);
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		if (GUILayout.Button("BG", new GUILayoutOption[0])) {
+		GUILayout.BeginVertical("Box");
+		GUILayout.BeginHorizontal();
+		if (GUILayout.Button("BG")) {
 			SetBGTransition();
 		}
-		if (GUILayout.Button("前", new GUILayoutOption[0])) {
+		if (GUILayout.Button("前")) {
 			manami.transform.position = new Vector3(0f, 0f, -8f);
 		}
-		if (GUILayout.Button("后", new GUILayoutOption[0])) {
+		if (GUILayout.Button("后")) {
 			manami.transform.position = new Vector3(0f, 0f, 8f);
 		}
-		if (GUILayout.Button("左", new GUILayoutOption[0])) {
+		if (GUILayout.Button("左")) {
 			manami.transform.position = new Vector3(-8f, 0f, 0f);
 		}
-		if (GUILayout.Button("右", new GUILayoutOption[0])) {
+		if (GUILayout.Button("右")) {
 			manami.transform.position = new Vector3(8f, 0f, 0f);
 		}
 		GUILayout.EndHorizontal();
-		GUILayout.Label(BGRect.x.ToString("#.00") + "," + BGRect.y.ToString("#.00") + "," + BGRect.width.ToString("#.00") + "," + BGRect.height.ToString("#.00"), new GUILayoutOption[0]);
+		GUILayout.Label(BGRect.x.ToString("#.00") + "," + BGRect.y.ToString("#.00") + "," + BGRect.width.ToString("#.00") + "," + BGRect.height.ToString("#.00"));
 		GUILayout.EndVertical();
 	}
 
@@ -263,21 +263,21 @@ public class Game : MonoBehaviour
 		float columnWidth = (DB.width - 8) / 3;
 		GUI.skin = (GUISkin)UnityEngine.Resources.Load("GUISkin");
 		GUI.matrix = DB.matrixUI;
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
-		GUILayout.BeginHorizontal("Box", new GUILayoutOption[1] { GUILayout.Width(DB.width) });
+		GUILayout.BeginVertical();
+		GUILayout.BeginHorizontal("Box", GUILayout.Width(DB.width));
 		int level = EncryptedPlayerPrefs.GetInt("LV");
 		int energy = EncryptedPlayerPrefs.GetInt("EP");
 		int money = EncryptedPlayerPrefs.GetInt("MP");
-		GUILayout.Label("等级" + level, GUI.skin.GetStyle("Text_Left"), new GUILayoutOption[1] { GUILayout.Width(columnWidth) });
-		GUILayout.Label("体能" + energy + "/" + DB.MaxEP(level), GUI.skin.GetStyle("Text_Center"), new GUILayoutOption[1] { GUILayout.Width(columnWidth) });
-		GUILayout.Label("现金" + money + "G", GUI.skin.GetStyle("Text_Right"), new GUILayoutOption[1] { GUILayout.Width(columnWidth) });
+		GUILayout.Label("等级" + level, GUI.skin.GetStyle("Text_Left"), GUILayout.Width(columnWidth));
+		GUILayout.Label("体能" + energy + "/" + DB.MaxEP(level), GUI.skin.GetStyle("Text_Center"), GUILayout.Width(columnWidth));
+		GUILayout.Label("现金" + money + "G", GUI.skin.GetStyle("Text_Right"), GUILayout.Width(columnWidth));
 		GUILayout.EndHorizontal();
 		if (GUIWindow.windows.length == 0) {
-			GUILayout.BeginHorizontal(new GUILayoutOption[1] { GUILayout.Width(DB.width) });
-			if (GUILayout.Button("跳舞", new GUILayoutOption[0])) {
+			GUILayout.BeginHorizontal(GUILayout.Width(DB.width));
+			if (GUILayout.Button("跳舞")) {
 				gameObject.AddComponent(typeof(GUIDance));
 			}
-			if (GUILayout.Button("获取G币", new GUILayoutOption[0])) {
+			if (GUILayout.Button("获取G币")) {
 				GUIMessage message = (GUIMessage)gameObject.AddComponent(typeof(GUIMessage));
 				message.Init("您可以通过以下方式获取：", new UnityScript.Lang.Array(new string[3]
 				{
@@ -286,7 +286,7 @@ public class Game : MonoBehaviour
 					"算了"
 				}));
 			}
-			if (GUILayout.Button("打扮", new GUILayoutOption[0])) {
+			if (GUILayout.Button("打扮")) {
 				gameObject.AddComponent(typeof(GUIMakeup));
 			}
 			GUILayout.EndHorizontal();
